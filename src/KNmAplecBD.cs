@@ -87,10 +87,11 @@ namespace KNmAplecBD
                 InicializaServer();
                 return com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData) ?? DBNull.Value;
             }
-            catch (TimeoutException)
+            catch (TimeoutException ex)
             {
-                InicializaServer();
-                return com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData) ?? DBNull.Value;
+                // The server may have applied the updates before the reply was lost, so a timeout
+                // is not retried.
+                throw new COMException(ex.GetType().FullName + Message);
             }
             catch (Exception ex)
             {
@@ -173,7 +174,7 @@ namespace KNmAplecBD
             }
             catch (TimeoutException ex)
             {
-                // Unlike AS_GetRecords and AS_ApplyUpdates, a timeout here is not retried; the
+                // Unlike AS_GetRecords, a timeout here is not retried; the
                 // caller gets the inactivity message prefixed by the exception type name.
                 throw new COMException(ex.GetType().FullName + Message);
 
@@ -521,14 +522,11 @@ namespace KNmAplecBD
                 pDataOUT = resultado;
                 return result;
             }
-            catch (TimeoutException)
+            catch (TimeoutException ex)
             {
-                InicializaServer();
-                var parametros = (object[])pDataIN;
-                object[] resultado;
-                var result = com.EjecutarSQL(parametros, out resultado, out pStError);
-                pDataOUT = resultado;
-                return result;
+                // The server may have run the statement before the reply was lost, so a timeout
+                // is not retried.
+                throw new COMException(ex.GetType().FullName + "  " + Message);
             }
             catch (Exception ex)
             {
@@ -542,12 +540,14 @@ namespace KNmAplecBD
 
         /// <summary>
         /// Stores both values so a later reconnect can rebuild an identical channel; the previous
-        /// channel is replaced without being closed.
+        /// channel is aborted before it is replaced.
         /// </summary>
         public void Set_Appserver(string valueA, string valueB)
         {
             g_valueA = valueA;
             g_valueB = valueB;
+            if (com != null)
+                ((IClientChannel)com).Abort();
             com = new ServiceWrapper<ServiceReference.IAppServerWcf>(valueA, valueB).Channel;
         }
 

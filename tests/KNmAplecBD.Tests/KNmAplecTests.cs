@@ -184,24 +184,32 @@ namespace KNmAplecBD.Tests
         }
 
         [Fact]
-        public void Tras_reiniciar_el_servidor_reconectan_EjecutarSQL_y_AS_GetRecords_pero_no_Generic()
+        public void Tras_un_timeout_AS_GetRecords_reconecta_pero_EjecutarSQL_AS_ApplyUpdates_y_Generic_no_repiten()
         {
+            // Mono reports the channel that a restart broke as a timeout, as it would a reply lost
+            // after the server ran the call.
             var aplec = Ingresar();
             object salida;
             string error;
             Reiniciar();
             // The new session refuses every call until KNmAplec logs in again with the cached login.
-            Assert.Equal(1, aplec.EjecutarSQL(new object[] { "SELECT 1 FROM DUAL" }, out salida, out error));
-            Assert.Equal(new object[] { "SELECT 1 FROM DUAL" }, (object[])salida);
-
-            Reiniciar();
             int registros;
             object parametros = 5, propietario = null;
             Assert.Null(aplec.AS_GetRecords("Empleados", -1, out registros, 0, "", ref parametros, ref propietario));
             Assert.Equal(new object[] { 5 }, (object[])propietario);
 
             Reiniciar();
-            var ex = Assert.Throws<COMException>(() => aplec.Generic(new object[] { "uno" }, out salida));
+            var ex = Assert.Throws<COMException>(() => aplec.EjecutarSQL(new object[] { "INSERT INTO T VALUES (1)" }, out salida, out error));
+            Assert.Equal("System.TimeoutException  El tiempo de inactividad ha sido superado, por favor ingrese nuevamente", ex.Message);
+
+            aplec = Ingresar();
+            Reiniciar();
+            ex = Assert.Throws<COMException>(() => aplec.AS_ApplyUpdates("Empleados", new object[] { "Ana" }, 0, out registros, ref propietario));
+            Assert.Equal("System.TimeoutExceptionEl tiempo de inactividad ha sido superado, por favor ingrese nuevamente", ex.Message);
+
+            aplec = Ingresar();
+            Reiniciar();
+            ex = Assert.Throws<COMException>(() => aplec.Generic(new object[] { "uno" }, out salida));
             Assert.EndsWith("El tiempo de inactividad ha sido superado, por favor ingrese nuevamente", ex.Message);
         }
 
