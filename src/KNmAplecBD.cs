@@ -106,7 +106,7 @@ namespace KNmAplecBD
             if (Params is DBNull)
                 Params = "";
             object[] paramList;
-            if (Params is object[] && !(Params is DBNull))
+            if (Params is object[])
                 paramList = (object[])Params;
             else
                 paramList = new object[] { Params };
@@ -301,9 +301,8 @@ namespace KNmAplecBD
             try
             {
                 g_data_in = p_data_in;
-                object[] parametros = (object[])p_data_in;
                 object[] parametros1;
-                int result = com.ProgramLogin(parametros, out parametros1, out p_txtError);
+                int result = com.ProgramLogin((object[])p_data_in, out parametros1, out p_txtError);
                 p_data_out = parametros1;
                 return result;
             }
@@ -337,7 +336,7 @@ namespace KNmAplecBD
             // DBNull input is replaced by a one-element array holding an empty string; any other
             // non-array input fails the cast before the try block and is not converted to a
             // COMException.
-            object[] parametros = pDataIN is System.DBNull ? new object[] { "" } : (object[])pDataIN;
+            object[] parametros = pDataIN is DBNull ? new object[] { "" } : (object[])pDataIN;
             try
             {
                 object[] parametros1;
@@ -420,9 +419,8 @@ namespace KNmAplecBD
         {
             try
             {
-                object[] parametros = (object[])pArrPrograma;
                 object[] parametros1;
-                com.BuscarPathProgramaArreglo(parametros, pStParams, pStTipUsua, pStCodUsua, out parametros1);
+                com.BuscarPathProgramaArreglo((object[])pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out parametros1);
                 pDataOUT = parametros1;
             }
             catch (FaultException ex)
@@ -448,9 +446,7 @@ namespace KNmAplecBD
         {
             try
             {
-                object[] parametros = (object[])pDataIN;
-                int result = com.GenerarRMT(parametros);
-                return result;
+                return com.GenerarRMT((object[])pDataIN);
             }
             catch (FaultException ex)
             {
@@ -475,8 +471,7 @@ namespace KNmAplecBD
         {
             try
             {
-                object[] parametros = (object[])pDataIN;
-                com.AsignaEmpresa(parametros);
+                com.AsignaEmpresa((object[])pDataIN);
             }
             catch (FaultException ex)
             {
@@ -501,9 +496,8 @@ namespace KNmAplecBD
         {
             try
             {
-                var parametros = (object[])pDataIN;
                 object[] resultado;
-                var result = com.EjecutarSQL(parametros, out resultado, out pStError);
+                var result = com.EjecutarSQL((object[])pDataIN, out resultado, out pStError);
                 pDataOUT = resultado;
                 return result;
             }
@@ -513,12 +507,9 @@ namespace KNmAplecBD
             }
             catch (CommunicationException)
             {
-                // The input is cast again inside the retry because the locals of the try block are
-                // out of scope here.
                 InicializaServer();
-                var parametros = (object[])pDataIN;
                 object[] resultado;
-                var result = com.EjecutarSQL(parametros, out resultado, out pStError);
+                var result = com.EjecutarSQL((object[])pDataIN, out resultado, out pStError);
                 pDataOUT = resultado;
                 return result;
             }
