@@ -301,9 +301,9 @@ namespace KNmAplecBD
             try
             {
                 g_data_in = p_data_in;
-                object[] parametros1;
-                int result = com.ProgramLogin((object[])p_data_in, out parametros1, out p_txtError);
-                p_data_out = parametros1;
+                object[] resultado;
+                int result = com.ProgramLogin((object[])p_data_in, out resultado, out p_txtError);
+                p_data_out = resultado;
                 return result;
             }
             catch (FaultException ex)
@@ -339,9 +339,9 @@ namespace KNmAplecBD
             object[] parametros = pDataIN is DBNull ? new object[] { "" } : (object[])pDataIN;
             try
             {
-                object[] parametros1;
-                int result = com.Generic(parametros, out parametros1);
-                pDataOUT = parametros1;
+                object[] resultado;
+                int result = com.Generic(parametros, out resultado);
+                pDataOUT = resultado;
                 return result;
             }
             catch (FaultException ex)
@@ -419,9 +419,9 @@ namespace KNmAplecBD
         {
             try
             {
-                object[] parametros1;
-                com.BuscarPathProgramaArreglo((object[])pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out parametros1);
-                pDataOUT = parametros1;
+                object[] resultado;
+                com.BuscarPathProgramaArreglo((object[])pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out resultado);
+                pDataOUT = resultado;
             }
             catch (FaultException ex)
             {
